@@ -32,8 +32,7 @@ public class FeatureSpawner : MonoBehaviour
 
     IEnumerator SpawnFeaturesRepeatedly()
     {
-        // The first spawn waits secondsBetweenSpawns; secondsTillFirstSpawn is not read here.
-        yield return new WaitForSeconds(secondsBetweenSpawns);
+        yield return new WaitForSeconds(secondsTillFirstSpawn);
         while (true)
         {
             SpawnNextFeature();

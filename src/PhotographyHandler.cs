@@ -137,8 +137,7 @@ public class PhotographyHandler : MonoBehaviour
             {
                 newMaxRank = i;
 
-                // Shifts each score one slot down and drops the last; the photo files are not
-                // shifted, so files below the new rank no longer match their scores.
+                // Shifts each score one slot down and drops the last.
                 int oldScore = photoScore;
                 //Insert it into the list and push other scores down
                 for (int j = i; j < HIGH_SCORES_TRACKED; j++)
@@ -155,6 +154,12 @@ public class PhotographyHandler : MonoBehaviour
 
         if (newMaxRank > -1)
         {
+            // The photo files move down with their scores; the last one drops out.
+            for (int j = HIGH_SCORES_TRACKED - 2; j >= newMaxRank; j--)
+            {
+                var from = Application.persistentDataPath + "/HighScorePhoto" + j + ".png";
+                if (File.Exists(from)) File.Move(from, Application.persistentDataPath + "/HighScorePhoto" + (j + 1) + ".png", true);
+            }
             var path = Application.persistentDataPath + "/HighScorePhoto" + newMaxRank + ".png";
             Debug.Log("Taking a photograph and storing it at: " + path);
             File.WriteAllBytes(path, bytes);
