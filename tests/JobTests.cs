@@ -16,7 +16,11 @@ public class JobTests : IDisposable
 
     public JobTests() => Boot();
 
-    public void Dispose() => Example.Run("quit");
+    public void Dispose()
+    {
+        Example.Run("quit");
+        Directory.Delete(dir, true);
+    }
 
     void Boot(string platform = null)
     {
