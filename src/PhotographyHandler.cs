@@ -81,9 +81,9 @@ public class PhotographyHandler : MonoBehaviour
         if (Input.GetKeyUp(KeyCode.R))
         {
             Debug.Log("Deleting all player high scores.");
-            // Clears only the in-memory table; it reaches PlayerPrefs when this object is
-            // destroyed, and saved photo files stay on disk.
+            // Clears the saved table; saved photo files stay on disk.
             highScores = new int[HIGH_SCORES_TRACKED];
+            SaveHighScoreValues();
         }
     }
 
@@ -163,6 +163,7 @@ public class PhotographyHandler : MonoBehaviour
             var path = Application.persistentDataPath + "/HighScorePhoto" + newMaxRank + ".png";
             Debug.Log("Taking a photograph and storing it at: " + path);
             File.WriteAllBytes(path, bytes);
+            SaveHighScoreValues();
         }
 
         //Store it to create the previews at the end of the game
@@ -220,8 +221,8 @@ public class PhotographyHandler : MonoBehaviour
             numImagesLoaded++;
 
             // Loads that end after the timeout still add to the dictionary, but they are not
-            // displayed.
-            photoPreviews[highScoreTexture] = highScores[index];
+            // displayed; a score whose photo file is missing is not shown.
+            if (imageLoader.error == null) photoPreviews[highScoreTexture] = highScores[index];
         }
     }
 
@@ -314,11 +315,12 @@ public class PhotographyHandler : MonoBehaviour
         {
             PlayerPrefs.SetInt(SCORE_PLAYER_PREF_PREFIX + i, highScores[i]);
         }
+        // Written to disk now, since prefs set while the application quits may never be.
+        PlayerPrefs.Save();
     }
 
     private void OnDestroy()
     {
-        // The only place high scores are written to PlayerPrefs.
         SaveHighScoreValues();
     }
 }

@@ -176,13 +176,12 @@ public class JobTests : IDisposable
     {
         PlayAndHover();
         Run("wait 6", "quit");
-        var score = PlayerPrefs.GetInt("HighScore0");
-        Assert.True(score > 0);
-        Assert.True(File.Exists(dir + "/HighScorePhoto0.png"));
         Boot();
-        Assert.Equal(score, Find<PhotographyHandler>().highScores[0]);
+        Assert.True(Find<PhotographyHandler>().highScores[0] > 0);
+        Assert.True(File.Exists(dir + "/HighScorePhoto0.png"));
         Run("press R", "quit");
-        Assert.Equal(0, PlayerPrefs.GetInt("HighScore0"));
+        Boot();
+        Assert.Equal(0, Find<PhotographyHandler>().highScores[0]);
     }
 
     [Fact]
@@ -240,6 +239,7 @@ public class JobTests : IDisposable
         Assert.Equal(0.5f, Time.timeScale);
         Assert.False(Probe.useGravity);
         Assert.Equal(new Vector3(-0.5f, 1, 0), Probe.velocity);
+        Run("click ResetLevel", "wait 4.1");
         Object.Instantiate(Find<FeatureSpawner>().obstaclePrefabs[0], Probe.transform.position, Quaternion.identity);
         Run("wait 0.1");
         Assert.Equal(0f, Time.timeScale);
@@ -262,15 +262,13 @@ public class JobTests : IDisposable
         Run("quit");
         PlayerPrefs.SetInt("HighScore0", 95);
         PlayerPrefs.SetInt("HighScore1", 60);
+        PlayerPrefs.Save();
         File.WriteAllBytes(dir + "/HighScorePhoto0.png", new Texture2D(2, 2).EncodeToJPG(90));
         Boot();
         var screen = Run("click GoToHighScores", "wait 0.1");
         Assert.Contains("PhotoResultScore: Score 95/100", screen);
-        var previews = Object.FindObjectsOfType<PhotoResult>();
-        Assert.Equal(8, previews.Length);
-        Assert.Equal(2, previews.Single(p => p.scoreText.text.Contains("95")).previewImage.texture.width);
-        // Its photo file is missing, its score still shows.
-        Assert.Equal(256, previews.Single(p => p.scoreText.text.Contains("60")).previewImage.texture.width);
+        // The scores without a photo file are not shown.
+        Assert.Equal(2, Object.FindObjectsOfType<PhotoResult>().Single().previewImage.texture.width);
     }
 
     [Fact]

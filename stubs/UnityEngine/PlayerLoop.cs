@@ -25,10 +25,11 @@ namespace UnityEngine
             foreach (var child in prefab.transform.children) MakePrefab(child.gameObject);
         }
 
-        // A fresh start: no objects, no scenes, normal speed.
+        // A fresh start, as a new process: no objects, no scenes, normal speed.
         public static void Reset()
         {
             foreach (var go in objects.ToList()) Kill(go);
+            PlayerPrefs.Reset();
             Application.quitting = false;
             Time.timeScale = 1;
             Input.EndFrame();
@@ -66,6 +67,7 @@ namespace UnityEngine
             doomed.Clear();
             Input.EndFrame();
             if (!Application.quitting) return true;
+            PlayerPrefs.Save();
             foreach (var go in objects.ToList()) Kill(go);
             return false;
         }
@@ -155,7 +157,7 @@ namespace UnityEngine
         internal static bool quitting;
         static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "unity3d", "DefaultCompany", "AsteroidProbe");
 
-        // Ends the player loop after this frame; every object is then destroyed.
+        // Ends the player loop after this frame; the prefs are saved, then every object is destroyed.
         public static void Quit() => quitting = true;
 
         public static string persistentDataPath
@@ -165,23 +167,25 @@ namespace UnityEngine
         }
     }
 
-    // Kept in the file "prefs" in the persistent data folder.
+    // Held in memory and written to the file "prefs" in the persistent data folder by Save, which also runs
+    // when the application quits, before its objects are destroyed.
     public static class PlayerPrefs
     {
+        static Dictionary<string, string> prefs;
         static string FilePath => Path.Combine(Application.persistentDataPath, "prefs");
 
-        static Dictionary<string, string> Read() => File.Exists(FilePath)
+        static Dictionary<string, string> Prefs => prefs ??= File.Exists(FilePath)
             ? File.ReadAllLines(FilePath).Select(l => l.Split('=')).ToDictionary(p => p[0], p => p[1])
             : new Dictionary<string, string>();
 
-        public static int GetInt(string key) => Read().TryGetValue(key, out var value) ? int.Parse(value) : 0;
+        public static int GetInt(string key) => Prefs.TryGetValue(key, out var value) ? int.Parse(value) : 0;
 
-        public static void SetInt(string key, int value)
-        {
-            var prefs = Read();
-            prefs[key] = value.ToString();
-            File.WriteAllLines(FilePath, prefs.Select(p => p.Key + "=" + p.Value));
-        }
+        public static void SetInt(string key, int value) => Prefs[key] = value.ToString();
+
+        public static void Save() => File.WriteAllLines(FilePath, Prefs.Select(p => p.Key + "=" + p.Value));
+
+        // A new process reads the file again; what was not saved is lost.
+        internal static void Reset() => prefs = null;
     }
 
     public static class Debug
