@@ -95,6 +95,7 @@ public class PhotographyHandler : MonoBehaviour
         // size would read past the texture's bounds.
         probePicture.ReadPixels(new Rect(0, 0, probeRenderTexture.width, probeRenderTexture.height), 0, 0);
         byte[] bytes = probePicture.EncodeToJPG(imageQuality);
+        Destroy(probePicture);
 
         //Compute Score
         int photoScore = 0;

@@ -84,6 +84,7 @@ public class ProbeController : MonoBehaviour
     // Handle the probe dying and disabling everything
     public void OnTriggerEnter(Collider other)
     {
+        if (isDying) return;
         print("TriggerEnter");
         deathActivatedUIComponent.SetActive(true);
         isDying = true;

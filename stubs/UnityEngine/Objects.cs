@@ -52,8 +52,12 @@ namespace UnityEngine
             return go;
         }
 
-        // Takes effect at the end of the frame.
-        public static void Destroy(Object obj) => PlayerLoop.doomed.Add((GameObject)obj);
+        // A game object goes at the end of the frame, an asset at once.
+        public static void Destroy(Object obj)
+        {
+            if (obj is GameObject go) PlayerLoop.doomed.Add(go);
+            else obj.destroyed = true;
+        }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
