@@ -63,7 +63,7 @@ public class FeatureSpawner : MonoBehaviour
             StopCoroutine(nameof(DisableSightDisplay));
             StartCoroutine(nameof(DisableSightDisplay));
 
-            newObject = (GameObject)Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
+            newObject = Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
         }
         else
         {
@@ -72,7 +72,7 @@ public class FeatureSpawner : MonoBehaviour
 
             spawnsTillNextSight--;
 
-            newObject = (GameObject)Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
+            newObject = Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
 
         }
             

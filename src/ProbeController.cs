@@ -71,7 +71,7 @@ public class ProbeController : MonoBehaviour
                 hit.collider.gameObject.GetComponent<Sight>().Photographable = false;
             }
 
-            var photoScore = photographyHandler.TakePhoto(gameObject, !(hit.collider != null) ? null : hit.collider.gameObject);
+            var photoScore = photographyHandler.TakePhoto(gameObject, hit.collider != null ? hit.collider.gameObject : null);
             levelManager.AddSightsScore(photoScore);
         } else
         {
