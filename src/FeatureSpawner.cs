@@ -44,15 +44,15 @@ public class FeatureSpawner : MonoBehaviour
 
     public void SpawnNextFeature()
     {
-        GameObject obstaclePrefabToSpawn = null;
+        GameObject prefabToSpawn = null;
         GameObject newObject = null;
 
         // Every spawn is an obstacle until the countdown hits zero; that spawn becomes a sight and
         // the countdown is rerolled.
         if (spawnsTillNextSight == 0)
         {
-            int prefabToSpawn = Random.Range(0, sightPrefabs.Length);
-            obstaclePrefabToSpawn = sightPrefabs[prefabToSpawn];
+            int prefabIndex = Random.Range(0, sightPrefabs.Length);
+            prefabToSpawn = sightPrefabs[prefabIndex];
             // The int overload of Random.Range excludes its max, so +1 makes
             // spawnsBetweenSightsMax reachable, e.g. 5..8 yields 5, 6, 7 or 8.
             spawnsTillNextSight = Random.Range(spawnsBetweenSightsMin, spawnsBetweenSightsMax + 1);
@@ -63,16 +63,16 @@ public class FeatureSpawner : MonoBehaviour
             StopCoroutine(nameof(DisableSightDisplay));
             StartCoroutine(nameof(DisableSightDisplay));
 
-            newObject = Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
+            newObject = Instantiate(prefabToSpawn, Vector3.zero, prefabToSpawn.transform.rotation);
         }
         else
         {
-            int prefabToSpawn = Random.Range(0, obstaclePrefabs.Length);
-            obstaclePrefabToSpawn = obstaclePrefabs[prefabToSpawn];
+            int prefabIndex = Random.Range(0, obstaclePrefabs.Length);
+            prefabToSpawn = obstaclePrefabs[prefabIndex];
 
             spawnsTillNextSight--;
 
-            newObject = Instantiate(obstaclePrefabToSpawn, Vector3.zero, obstaclePrefabToSpawn.transform.rotation);
+            newObject = Instantiate(prefabToSpawn, Vector3.zero, prefabToSpawn.transform.rotation);
 
         }
             
@@ -89,7 +89,7 @@ public class FeatureSpawner : MonoBehaviour
         newObject.transform.position += this.transform.up * heightFactor;
         // The spawner's rotation is added to the prefab's own rotation, so prefabs keep their
         // authored orientation relative to the spawner.
-        newObject.transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles + obstaclePrefabToSpawn.transform.rotation.eulerAngles);
+        newObject.transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles + prefabToSpawn.transform.rotation.eulerAngles);
 
         // Prefabs without a Lifetime are never destroyed by this spawner.
         Lifetime lifetime = newObject.GetComponent<Lifetime>();

@@ -185,8 +185,7 @@ public class PhotographyHandler : MonoBehaviour
         for (int i = 0; i < HIGH_SCORES_TRACKED; i++)
         {
             string highScorePhotoPath = "file:///" + Application.persistentDataPath + "/HighScorePhoto" + i + ".png";
-            var loaderRoutine = LoadHighScoreWithImage(highScorePhotoPath, i);
-            StartCoroutine(loaderRoutine);
+            StartCoroutine(LoadHighScoreWithImage(highScorePhotoPath, i));
         }
 
         var beginTime = Time.unscaledTime;
@@ -289,7 +288,7 @@ public class PhotographyHandler : MonoBehaviour
         GameObject averageScoreText = GameObject.FindGameObjectWithTag("AverageScoreText");
         if (averageScoreText) averageScoreText.GetComponent<Text>().text = averageScoreToShow.ToString("0.0");
 
-        int photoName = 1;
+        int photoNumber = 1;
         foreach(KeyValuePair<Texture2D, int> entry in photoPreviews)
         {
             var photoTexture = entry.Key;
@@ -299,8 +298,8 @@ public class PhotographyHandler : MonoBehaviour
             resultPhoto.transform.SetParent(photosHolder.transform);
 
             // Names follow dictionary enumeration order.
-            resultPhoto.GetComponent<PhotoResult>().InitializePhotoResult(photoTexture, "Photo " + photoName, photoScore);
-            photoName++;
+            resultPhoto.GetComponent<PhotoResult>().InitializePhotoResult(photoTexture, "Photo " + photoNumber, photoScore);
+            photoNumber++;
         }
     }
 
