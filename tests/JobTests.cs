@@ -190,7 +190,7 @@ public class JobTests : IDisposable
         PlayAndHover();
         var handler = Find<PhotographyHandler>();
         handler.highScores = new[] { 90, 80, 70, 60, 50, 40, 30, 20 };
-        for (int i = 0; i < 8; i++) File.WriteAllText(dir + "/HighScorePhoto" + i + ".png", "photo " + i);
+        for (int i = 0; i < PhotographyHandler.HIGH_SCORES_TRACKED; i++) File.WriteAllText(dir + "/HighScorePhoto" + i + ".png", "photo " + i);
         var probe = Find<ProbeController>().gameObject;
         var sight = new GameObject("Sight");
         probe.transform.position = new Vector3(0, 4, 0);
